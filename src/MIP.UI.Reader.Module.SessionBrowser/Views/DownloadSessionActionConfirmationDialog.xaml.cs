@@ -3,8 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using DevExpress.Xpf.Core;
 using Brimerel.MIP.UI.App.WpfUI.Common.Models;
-using Brimerel.MIP.UI.App.WpfUI.Common.Extensions;
-using Brimerel.MIP.UI.App.WpfUI.Common.Utilities;
 
 namespace Brimerel.MIP.UI.SessionBrowserModule.Views
 {

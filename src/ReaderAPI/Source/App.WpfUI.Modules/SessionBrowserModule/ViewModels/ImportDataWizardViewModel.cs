@@ -110,7 +110,7 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.ViewModels
             this._wizModel.BusinessObject.UpdateImportList = true;
             this._wizModel.BusinessObject.ImportPath = importFilePath;
 
-            this._wizModel.ProvideSteps(this.CreateSteps(this._wizModel.BusinessObject, facade, settingsFacade, close, version == ApplicationVersion.Dde));
+            this._wizModel.ProvideSteps(this.CreateSteps(this._wizModel.BusinessObject, facade, settingsFacade, close, version == ApplicationVersion.DDE));
             this.WizardVM = this._wizModel;
         }
         #endregion
@@ -246,7 +246,7 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.ViewModels
 
             if (proceed)
             {
-                if (this._applicationVersion == ApplicationVersion.Dde)
+                if (this._applicationVersion == ApplicationVersion.DDE)
                 {
                     dataModel.IsImporting = true;
 

@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Threading;
 using DevExpress.Mvvm.Native;
 using DevExpress.Xpf.Core;
-using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
 using Brimerel.MIP.Platform.Common;
 using Brimerel.MIP.Platform.Domain;
