@@ -32,7 +32,7 @@ namespace DevExpress.Xpf.Grid
     public class TableView : DataGrid
     {
         public static readonly DependencyProperty SearchStringProperty = DependencyProperty.Register(
-            "SearchString", typeof(string), typeof(TableView), new PropertyMetadata(null, (d, e) => ((TableView)d).Grid?.Refresh()));
+            "SearchString", typeof(string), typeof(TableView), new PropertyMetadata(null, (d, e) => ((TableView)d).Grid?.Refresh(true)));
 
         public TableView()
         {
@@ -61,7 +61,7 @@ namespace DevExpress.Xpf.Grid
     public class GridControl : ContentControl
     {
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
-            "ItemsSource", typeof(IEnumerable), typeof(GridControl), new PropertyMetadata(null, (d, e) => ((GridControl)d).Refresh()));
+            "ItemsSource", typeof(IEnumerable), typeof(GridControl), new PropertyMetadata(null, (d, e) => ((GridControl)d).Refresh(false)));
 
         public static readonly DependencyProperty SelectedItemsProperty = DependencyProperty.Register(
             "SelectedItems", typeof(IList), typeof(GridControl), new PropertyMetadata(null, OnSelectedItemsChanged));
@@ -92,7 +92,7 @@ namespace DevExpress.Xpf.Grid
                 Content = value;
                 value.Grid = this;
                 value.SelectionChanged += (s, e) => CopySelectionToList();
-                Refresh();
+                Refresh(false);
             }
         }
 
@@ -106,7 +106,8 @@ namespace DevExpress.Xpf.Grid
             return View == null ? null : View.SelectedItem;
         }
 
-        internal void Refresh()
+        /// <summary>Shows the rows that hold every word of the search string; raises FilterChanged when the search string changed.</summary>
+        internal void Refresh(bool searchChanged)
         {
             if (View == null)
             {
@@ -119,7 +120,10 @@ namespace DevExpress.Xpf.Grid
             string[] words = (View.SearchString ?? string.Empty).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             View.Items.Filter = words.Length == 0 ? null : new Predicate<object>(row => words.All(w => RowText(row).IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0));
             CopyListToSelection();
-            FilterChanged?.Invoke(this, new RoutedEventArgs());
+            if (searchChanged)
+            {
+                FilterChanged?.Invoke(this, new RoutedEventArgs());
+            }
         }
 
         private static string RowText(object row)

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -29,6 +30,23 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.Views
         void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             _vm = this.DataContext as CloudLibraryViewModel;
+            if (_vm != null)
+                _vm.PropertyChanged += OnViewModelPropertyChanged;
+        }
+
+        private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            var dialogVm = _vm.DownloadSessionActionConfirmationDialog;
+            if (e.PropertyName != "DownloadSessionActionConfirmationDialog" || dialogVm == null)
+                return;
+
+            var dialog = new DownloadSessionActionConfirmationDialog() { DataContext = dialogVm, Owner = Window.GetWindow(this) };
+            dialogVm.PropertyChanged += (s, a) =>
+            {
+                if (a.PropertyName == "IsOpen" && !dialogVm.IsOpen && dialog.IsVisible)
+                    dialog.Close();
+            };
+            dialog.Show();
         }
 
         private void SearchTextEdit_EditValueChanged(object sender, EditValueChangedEventArgs e)

@@ -324,7 +324,7 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.ViewModels
                 {
                     Action<IEnumerable<DownloadNewSessionPayload>> cancelAction = new Action<IEnumerable<DownloadNewSessionPayload>>(p => this.CloseViewModel());
 
-                    DownloadSessionActionConfirmationDialog = new DownloadSessionActionConfirmationDialogViewModel(downloadSessions, SessionBrowser.DownloadQuestion, SessionBrowser.DownloadTitle, true, true, saveAction, cancelAction);
+                    DownloadSessionActionConfirmationDialog = new DownloadSessionActionConfirmationDialogViewModel(downloadSessions, String.Format(SessionBrowser.DownloadQuestion, session.Name), SessionBrowser.DownloadTitle, true, true, saveAction, cancelAction);
                     this.DownloadSessionActionConfirmationDialog.Theme = this.Theme;
                     this.DownloadSessionActionConfirmationDialog.IsOpen = true;
                 }

@@ -431,7 +431,7 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.ViewModels
 
                     this.DownloadSessionActionConfirmationDialog = new DownloadSessionActionConfirmationDialogViewModel(
                         downloadSessions,
-                        SessionBrowser.DownloadQuestion,
+                        String.Format(SessionBrowser.DownloadQuestion, sessions.First(s => s.User.Id == default(Guid)).Name),
                         SessionBrowser.DownloadTitle,
                         true,
                         true,
