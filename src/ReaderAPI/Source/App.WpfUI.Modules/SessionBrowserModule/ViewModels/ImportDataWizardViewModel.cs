@@ -443,7 +443,7 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.ViewModels
             {
                 this._sb.Clear();
                 this._sb.AppendLine(Resources.SessionBrowser.ImportResultDlgTextSuccess);
-                this._sb.AppendLine(e.Result.Count() > 1 ? Resources.SessionBrowser.ImportResultDlgTextSuccessMultiSession : Resources.SessionBrowser.ImportResultDlgTextSuccessSingleSession);
+                this._sb.AppendLine(string.Format(e.Result.Count() > 1 ? Resources.SessionBrowser.ImportResultDlgTextSuccessMultiSession : Resources.SessionBrowser.ImportResultDlgTextSuccessSingleSession, e.Result.Count()));
 
                 var i = e.Result.Count();
                 foreach (var file in e.Result)
