@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Brimerel.MIP.Platform.Domain;
 using Brimerel.MIP.UI.App.WpfUI.Common;
 using Brimerel.MIP.UI.SessionBrowserModule.ViewModels;
@@ -61,7 +62,7 @@ namespace SessionBrowser.Tests
         }
 
         [Fact]
-        public void SearchStringsAreSeededOnceThenReadBackAddedAndRemoved()
+        public async Task SearchStringsAreSeededOnceThenReadBackAddedAndRemoved()
         {
             var facade = new SessionBrowserFacade();
             using var server = new CloudServer(CloudList);
@@ -69,12 +70,12 @@ namespace SessionBrowser.Tests
             CloudServer.WaitUntil(() => first.SearchStrings != null && first.SearchStrings.Count > 0);
 
             Assert.Equal(19, first.SearchStrings.Count);
-            Assert.True(facade.GetIsPredefinedCloudSearchStringsSet().Result);
-            Assert.Equal(first.SearchStrings, facade.GetCloudSearchStrings().Result);
+            Assert.True(await facade.GetIsPredefinedCloudSearchStringsSet());
+            Assert.Equal(first.SearchStrings, await facade.GetCloudSearchStrings());
 
             first.AddCloudSearchString("ELISA");
             first.RemoveCloudSearchStringAt(0);
-            var stored = facade.GetCloudSearchStrings().Result.ToList();
+            var stored = (await facade.GetCloudSearchStrings()).ToList();
             Assert.Equal("ELISA", stored.Last());
             Assert.DoesNotContain("Varioskan LUX", stored);
 
