@@ -2,7 +2,6 @@
 // a button showing its content and a small cross; the cross raises CrossClick instead of Click.
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 
 namespace Brimerel.MIP.UI.App.WpfUI.Common.UserControls

@@ -60,7 +60,7 @@ namespace Brimerel.MIP.UI.App.WpfUI.Common.ViewModels
     /// A child window's view model: the accept command runs the accept callback with AcceptCallBackParameter while
     /// CanExecuteAcceptCommand() holds, the cancel command runs Cancel(parameter); both close the window.
     /// </summary>
-    public abstract class ChildWindowViewModelBase<T> : NotifyBaseClass, IDisposable
+    public abstract class ChildWindowViewModelBase<T> : NotifyBaseClass
     {
         protected bool _disposed;
 
@@ -114,11 +114,6 @@ namespace Brimerel.MIP.UI.App.WpfUI.Common.ViewModels
 
         public virtual void SetViewModelIsSelected(bool selected)
         {
-        }
-
-        public void Dispose()
-        {
-            Dispose(true);
         }
 
         protected virtual void Cancel(object parameter)
