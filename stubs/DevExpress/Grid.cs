@@ -118,7 +118,11 @@ namespace DevExpress.Xpf.Grid
                 View.ItemsSource = ItemsSource;
             }
             string[] words = (View.SearchString ?? string.Empty).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-            View.Items.Filter = words.Length == 0 ? null : new Predicate<object>(row => words.All(w => RowText(row).IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0));
+            View.Items.Filter = words.Length == 0 ? null : new Predicate<object>(row =>
+            {
+                string text = RowText(row);
+                return words.All(w => text.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0);
+            });
             CopyListToSelection();
             if (searchChanged)
             {

@@ -36,9 +36,10 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.Views
 
         private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            var dialogVm = _vm.DownloadSessionActionConfirmationDialog;
-            if (e.PropertyName != "DownloadSessionActionConfirmationDialog" || dialogVm == null)
+            if (e.PropertyName != "DownloadSessionActionConfirmationDialog" || _vm.DownloadSessionActionConfirmationDialog == null)
                 return;
+
+            var dialogVm = _vm.DownloadSessionActionConfirmationDialog;
 
             var dialog = new DownloadSessionActionConfirmationDialog() { DataContext = dialogVm, Owner = Window.GetWindow(this) };
             dialogVm.PropertyChanged += (s, a) =>
