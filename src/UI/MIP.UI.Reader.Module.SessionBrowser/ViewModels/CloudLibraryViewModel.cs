@@ -412,6 +412,7 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.ViewModels
             {
                 if (!_settingsFacade.IsCloudSessionsEnabled())
                 {
+                    this.IsLoading = false;
                     return;
                 }
 

@@ -84,7 +84,7 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.ViewModels
         {
             var dlg = new OpenFileDialog
             {
-                Filter = "SkanIt data file (*.ska)|*.ska|Multiskan GO data file (*.txt)|*.txt|Multiskan Sky data file (*.msky)|*.msky",
+                Filter = "SkanIt data file (*.ska)|*.ska|Multiskan GO data file (*.txt)|*.txt|Multiskan Sky data file (*.msky)|*.msky|Multiskan Sky app data file (*.asky)|*.asky",
                 DefaultExt = ".ska",
                 RestoreDirectory = false
             };

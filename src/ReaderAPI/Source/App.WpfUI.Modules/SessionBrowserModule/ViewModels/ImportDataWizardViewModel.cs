@@ -251,10 +251,12 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.ViewModels
                     dataModel.IsImporting = true;
 
                     WindowsLogin windowsLogin = new WindowsLogin(_log, _loginFacade);
+                    Task import = Task.CompletedTask;
                     bool success = await windowsLogin.AuthenticateForAction(
-                        new Action<User, ImportDataModel>(this.ImportSessions), 
+                        new Action<User, ImportDataModel>((user, model) => import = this.ImportSessions(user, model)), 
                         dataModel,
                         Platform.Domain.Activity.Run);
+                    await import;
 
                     if (!success)
                     {
@@ -265,7 +267,7 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.ViewModels
                 }
                 else
                 {
-                    ImportSessions(null, dataModel);
+                    await ImportSessions(null, dataModel);
                 }
             }
         }
@@ -314,7 +316,7 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.ViewModels
         /// </summary>
         /// <param name="user">user which did the login</param>
         /// <param name="dataModel">import model</param>
-        private async void ImportSessions(User user, ImportDataModel dataModel)
+        private async Task ImportSessions(User user, ImportDataModel dataModel)
         {
             this.SetCancelAndBackButtonsEnabled(false);
 
@@ -346,12 +348,22 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.ViewModels
             }
 
             dataModel.IsImporting = true;
-            var sessions = await this._facade.ImportSessions(
-                user,
-                importPath,
-                dataModel.SelectedSessions,
-                importType,
-                dataModel.UserMessage);
+            IEnumerable<Session> sessions;
+            try
+            {
+                sessions = await this._facade.ImportSessions(
+                    user,
+                    importPath,
+                    dataModel.SelectedSessions,
+                    importType,
+                    dataModel.UserMessage);
+            }
+            catch (Exception e)
+            {
+                // a failed import is reported as the facade reports its caught exceptions
+                this.OnFacadeOnExceptionCaught(this._facade, new ExceptionEvent { ErrorMessage = e.Message });
+                return;
+            }
 
             if (sessions != null && sessions.Any())
             {
