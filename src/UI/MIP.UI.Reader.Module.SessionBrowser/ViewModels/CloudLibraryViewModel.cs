@@ -35,6 +35,7 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.ViewModels
         private IEventAggregator _eventAggregator;
         private Action _close;
         private ILog _log;
+        private Task _searchStringsLoad;
 
         #endregion Fields
 
@@ -69,7 +70,7 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.ViewModels
 
             OpenCommand = new RelayCommand(o => OpenSession(this.SelectedCloudSession.Session));
 
-            Task.Factory.StartNew(async () =>
+            _searchStringsLoad = Task.Factory.StartNew(async () =>
             {
                 //Get predefined cloud search strings if not set
                 SearchStrings = new ObservableCollection<string>();
@@ -107,7 +108,7 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.ViewModels
                 {
                     SearchStrings = (await _sessionFacade.GetCloudSearchStrings()).ToObservable();
                 }
-            });
+            }).Unwrap();
 
             if (_sessionFacade != null)
             {
@@ -341,6 +342,8 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.ViewModels
 
         public void AddCloudSearchString(string searchStr)
         {
+            _searchStringsLoad.Wait();
+
             SearchStrings.Add(searchStr);
 
             _sessionFacade.SetCloudSearchStrings(new List<string>(SearchStrings));
