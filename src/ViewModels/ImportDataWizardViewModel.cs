@@ -101,8 +101,8 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.ViewModels
             this.CanCancel = true;
             this.CancelCmd = new RelayCommand(o => this.Cancel(), o => this.CanCancel);
 
-            ((ISessionBrowserFacade)this._facade).XmlImportedEvent += this.OnFacadeOnXmlImportedEvent;
-            ((IFacade)this._facade).ExceptionCaught += this.OnFacadeOnExceptionCaught;
+            this._facade.XmlImportedEvent += this.OnFacadeOnXmlImportedEvent;
+            this._facade.ExceptionCaught += this.OnFacadeOnExceptionCaught;
 
             ImportDataModel dataModel = new ImportDataModel(null, facade, settingsFacade, close, eventAggregator, version, loginFacade);
             this._wizModel = new WizardViewModel<ImportDataModel>(dataModel) { CanMoveBackFromLastStep = true };
@@ -216,7 +216,7 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.ViewModels
         {
             this.CloseViewModel();
             this._facade.XmlImportedEvent -= this.OnFacadeOnXmlImportedEvent;
-            ((IFacade)this._facade).ExceptionCaught -= this.OnFacadeOnExceptionCaught;
+            this._facade.ExceptionCaught -= this.OnFacadeOnExceptionCaught;
         }
 
         /// <summary>

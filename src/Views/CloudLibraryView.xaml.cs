@@ -52,7 +52,7 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.Views
 
         private void SearchTextEdit_EditValueChanged(object sender, EditValueChangedEventArgs e)
         {
-            _vm.SearchString = e.NewValue == null ? (string)null : e.NewValue.ToString();
+            _vm.SearchString = e.NewValue == null ? null : e.NewValue.ToString();
         }
 
         private void SearchTextEdit_SelectionChanged(object sender, RoutedEventArgs e)

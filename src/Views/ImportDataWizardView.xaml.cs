@@ -65,7 +65,7 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.Views
 		private async void FinishClick(object sender, RoutedEventArgs e)
 		{
 			var wizardView = (FrameworkElement)wizardHost.Children[0];
-			var businessObject = ((dynamic)wizardView.DataContext)?.BusinessObject;
+			var businessObject = (wizardView.DataContext as UI.App.WpfUI.Common.WizardViewModel<Models.ImportDataModel>)?.BusinessObject;
 			var viewModel = this.DataContext as ViewModels.ImportDataWizardViewModel;
 			if (viewModel != null)
 			{
