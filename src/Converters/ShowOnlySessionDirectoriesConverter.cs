@@ -12,14 +12,13 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var result = value as ObservableCollection<DirectoryData>;
+            var sessionDirs = value as ObservableCollection<DirectoryData>;
             var directories = new ObservableCollection<DirectoryData>();
-            if (result != null)
+            if (sessionDirs != null)
             {
-                var number = result.Count;
-                if (number > 0)
+                if (sessionDirs.Count > 0)
                 {
-                    var selectedDirectories = result.Where(session => session.IsDirectory);
+                    var selectedDirectories = sessionDirs.Where(session => session.IsDirectory);
 
                     foreach (var selectedDir in selectedDirectories)
                     {

@@ -74,8 +74,8 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.ViewModels
             {
                 //Get predefined cloud search strings if not set
                 SearchStrings = new ObservableCollection<string>();
-                bool isPredefinedCloudSeachStringsSet = await _sessionFacade.GetIsPredefinedCloudSearchStringsSet();
-                if (!isPredefinedCloudSeachStringsSet)
+                bool isPredefinedCloudSearchStringsSet = await _sessionFacade.GetIsPredefinedCloudSearchStringsSet();
+                if (!isPredefinedCloudSearchStringsSet)
                 {
                     List<string> predefinedCloudSearchStrings = new List<string>()
                                                                 {

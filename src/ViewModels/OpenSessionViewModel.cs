@@ -557,11 +557,11 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.ViewModels
                 }
 
                 var folderId = Guid.NewGuid();
-                var onliFolder = new DirectoryData(folderId, SessionBrowser.OnlineSessionFolderCaption, this, new List<Session>(), false);
+                var onlineFolder = new DirectoryData(folderId, SessionBrowser.OnlineSessionFolderCaption, this, new List<Session>(), false);
                 var files = await WebDownloader.DownloadFileList(_settingsFacade.GetCloudUrl(onlineFolder: true));
                 if (files.Any())
                 {
-                    onliFolder.IsOnline = true;
+                    onlineFolder.IsOnline = true;
                     files
                         .GroupBy(f => f.ProductId)
                         .ForEach(g =>
@@ -572,25 +572,25 @@ namespace Brimerel.MIP.UI.SessionBrowserModule.ViewModels
                             {
                                 sessions.GroupBy(z => z.Instrument.InstrumentType.Name).ForEach(x =>
                                 {
-                                    var bathFolder = new DirectoryData(Guid.NewGuid(), x.Key, this, x, false, true)
+                                    var instrumentTypeFolder = new DirectoryData(Guid.NewGuid(), x.Key, this, x, false, true)
                                     {
                                         IsOnline = true,
                                     };
-                                    onliFolder.Childs.Add(bathFolder);
+                                    onlineFolder.Childs.Add(instrumentTypeFolder);
                                 });
                             }
                             else
                             {
-                                var identFolder = new DirectoryData(Guid.NewGuid(), InstrumentIdentification.GetInstrumentName(g.Key), this, sessions, false, true)
+                                var productFolder = new DirectoryData(Guid.NewGuid(), InstrumentIdentification.GetInstrumentName(g.Key), this, sessions, false, true)
                                 {
                                     IsOnline = true
                                 };
-                                onliFolder.Childs.Add(identFolder);
+                                onlineFolder.Childs.Add(productFolder);
                             }
                         });
 
-                    _onlineFolder = onliFolder;
-                    this.SessionDirs.Add(onliFolder);
+                    _onlineFolder = onlineFolder;
+                    this.SessionDirs.Add(onlineFolder);
 
                 }
             }
